@@ -12,5 +12,33 @@ namespace JalnoVan.Properties {
                 return defaultInstance;
             }
         }
+        
+        /// <summary>
+        /// The printer receipts go to; empty for the default printer.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string PrinterName {
+            get {
+                return ((string)(this["PrinterName"]));
+            }
+            set {
+                this["PrinterName"] = value;
+            }
+        }
+        
+        /// <summary>
+        /// The web server that checks logins and keeps call records.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080")]
+        public string WebServer {
+            get {
+                return ((string)(this["WebServer"]));
+            }
+            set {
+                this["WebServer"] = value;
+            }
+        }
     }
 }

@@ -1,0 +1,7 @@
+namespace Client.QPY.Forms
+{
+    // SKELETON: to be written
+    public class SoundList : XFrame.Win.Forms.BaseListForm
+    {
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Concurrent;
+using System.Windows.Forms;
+using WebSocketSharp;
+
+namespace Tests
+{
+    /// <summary>
+    /// The program's main window, shown on the UI thread so that its Load starts the WebSocket
+    /// service, and a WebSocket client of the web page's kind connected to it.
+    /// </summary>
+    public sealed class JalnoVanHost : IDisposable
+    {
+        public readonly JalnoVan.FrmMain Form;
+        public readonly WebSocket Client;
+        public readonly BlockingCollection<string> Replies = new BlockingCollection<string>();
+
+        public JalnoVanHost(int port = 16660)
+        {
+            Form = Ui.Invoke(() =>
+            {
+                JalnoVan.FrmMain form = new JalnoVan.FrmMain();
+                form.Show();
+                return form;
+            });
+            Client = new WebSocket("ws://127.0.0.1:" + port);
+            Client.OnMessage += (s, e) => Replies.Add(e.Data);
+            Ui.WaitFor(() =>
+            {
+                Client.Connect();
+                return Client.ReadyState == WebSocketState.Open;
+            });
+        }
+
+        public string Send(string message, int milliseconds = 10000)
+        {
+            Client.Send(message);
+            string reply;
+            return Replies.TryTake(out reply, milliseconds) ? reply : null;
+        }
+
+        /// <summary>
+        /// The window's log text box.
+        /// </summary>
+        public string Log
+        {
+            get { return Ui.Invoke(() => Form.Controls["txtmsg"].Text); }
+        }
+
+        public void Dispose()
+        {
+            // ServerClose stops the server only while a connection is open, so it comes first.
+            Ui.Invoke(() => Form.ServerClose());
+            Client.Close();
+            Ui.Invoke(() => Form.Dispose());
+        }
+    }
+}
