@@ -8,9 +8,30 @@ namespace XFrame.Util
 {
     public static class FileUtil
     {
+        /// <summary>
+        /// Joins folder and file. As on Windows, a part of file that differs only in case from an entry
+        /// on disk takes that entry's spelling, so "config" finds the Config folder.
+        /// </summary>
         public static string CombinePath(string folder, string file)
         {
-            return Path.Combine(folder, file.Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar));
+            string path = folder;
+            foreach (string part in file.Split('\\', '/'))
+            {
+                string next = Path.Combine(path, part);
+                if (part.Length > 0 && Directory.Exists(path) && !File.Exists(next) && !Directory.Exists(next))
+                {
+                    foreach (string entry in Directory.GetFileSystemEntries(path))
+                    {
+                        if (string.Equals(Path.GetFileName(entry), part, StringComparison.OrdinalIgnoreCase))
+                        {
+                            next = entry;
+                            break;
+                        }
+                    }
+                }
+                path = next;
+            }
+            return path;
         }
 
         /// <summary>
@@ -40,9 +61,13 @@ namespace XFrame.Util
 
     public static class AppUtil
     {
+        /// <summary>
+        /// Starts file with args. As on Windows, a file in the program's folder is found first.
+        /// </summary>
         public static Process Execute(string file, string args)
         {
-            return Process.Start(file, args);
+            string local = FileUtil.CombinePath(EnvironmentUtil.FolderPath4App, file);
+            return Process.Start(FileUtil.ExistsFile(local) ? local : file, args);
         }
     }
 
