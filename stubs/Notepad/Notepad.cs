@@ -17,6 +17,7 @@ namespace Notepad
             box.Text = File.Exists(file) ? File.ReadAllText(file) : "找不到文件 " + file;
             Form form = new Form { Text = Path.GetFileName(file) + " - 记事本", Width = 640, Height = 480 };
             form.Controls.Add(box);
+            form.Shown += delegate { box.Select(0, 0); };
             Application.Run(form);
         }
     }
