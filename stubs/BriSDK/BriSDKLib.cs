@@ -1,10 +1,28 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Runtime.InteropServices;
+using System.Text;
+
 namespace Client.QPY.CC301
 {
-    // SKELETON
-    public class BriSDKLib
+    /// <summary>
+    /// Stand-in for the phone recording box's SDK (a device and native DLL that can't be had here).
+    /// There is no box: opening always succeeds, no event is ever sent by itself (a caller hands the
+    /// window a BRI_EVENT_MESSAGE as the box would), and a stopped recording leaves a silent WAV
+    /// (8 kHz, 16-bit, mono) as long as the time recorded.
+    /// </summary>
+    public static class BriSDKLib
     {
-        public class TBriComm
+        private const int Rate = 8000;
+        private static readonly object s_lock = new object();
+        private static readonly Dictionary<int, KeyValuePair<string, DateTime>> s_recordings = new Dictionary<int, KeyValuePair<string, DateTime>>();
+        private static int s_lastHandle;
+
+        /// <summary>
+        /// The window message the box's events come in, and the event types in TBriEvent_Data.lEventType.
+        /// </summary>
+        public static class TBriComm
         {
             public const int BRI_EVENT_MESSAGE = 0x0400 + 2000;
             public const int BRI_EVENT_RING_HOOKOFF = 1;
@@ -20,6 +38,10 @@ namespace Client.QPY.CC301
             public const int BRI_EVENT_RING_BACK = 11;
             public const int BRI_EVENT_DEVICECONT_INFO = 12;
         }
+
+        /// <summary>
+        /// One event of the box, marshalled behind the message's LParam; szData holds ASCII text such as a number.
+        /// </summary>
         [StructLayout(LayoutKind.Sequential)]
         public struct TBriEvent_Data
         {
@@ -28,6 +50,86 @@ namespace Client.QPY.CC301
             public int lResult;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 128)]
             public byte[] szData;
+        }
+
+        /// <summary>
+        /// Whether the box is open.
+        /// </summary>
+        public static bool IsOpen { get; private set; }
+
+        /// <summary>
+        /// The window that receives the box's events; 0 for none.
+        /// </summary>
+        public static int EventWindow { get; private set; }
+
+        /// <summary>
+        /// Opens the box; the number of its channels.
+        /// </summary>
+        public static int OpenDevice()
+        {
+            IsOpen = true;
+            return 1;
+        }
+
+        public static void CloseDevice()
+        {
+            IsOpen = false;
+            EventWindow = 0;
+        }
+
+        public static void SetEventWindow(int handle)
+        {
+            EventWindow = handle;
+        }
+
+        /// <summary>
+        /// Starts recording the channel to the file; the recording's handle, above 0.
+        /// </summary>
+        public static int StartRecordFile(short channel, string file)
+        {
+            if (!IsOpen)
+            {
+                throw new InvalidOperationException("The phone box is not open.");
+            }
+            lock (s_lock)
+            {
+                s_recordings[++s_lastHandle] = new KeyValuePair<string, DateTime>(file, DateTime.Now);
+                return s_lastHandle;
+            }
+        }
+
+        /// <summary>
+        /// Stops the recording and writes its file; false for an unknown handle.
+        /// </summary>
+        public static bool StopRecordFile(short channel, int handle)
+        {
+            KeyValuePair<string, DateTime> recording;
+            lock (s_lock)
+            {
+                if (!s_recordings.TryGetValue(handle, out recording))
+                {
+                    return false;
+                }
+                s_recordings.Remove(handle);
+            }
+            int bytes = (int)((DateTime.Now - recording.Value).TotalSeconds * Rate) * 2;
+            using (BinaryWriter writer = new BinaryWriter(File.Create(recording.Key)))
+            {
+                writer.Write(Encoding.ASCII.GetBytes("RIFF"));
+                writer.Write(36 + bytes);
+                writer.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+                writer.Write(16);
+                writer.Write((short)1);
+                writer.Write((short)1);
+                writer.Write(Rate);
+                writer.Write(Rate * 2);
+                writer.Write((short)2);
+                writer.Write((short)16);
+                writer.Write(Encoding.ASCII.GetBytes("data"));
+                writer.Write(bytes);
+                writer.Write(new byte[bytes]);
+            }
+            return true;
         }
     }
 }
