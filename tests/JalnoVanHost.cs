@@ -20,6 +20,7 @@ namespace Tests
             Form = Ui.Invoke(() =>
             {
                 JalnoVan.FrmMain form = new JalnoVan.FrmMain();
+                JalnoVan.Program.LoadOnce(form);
                 form.Show();
                 return form;
             });
