@@ -1,4 +1,5 @@
 using System.Collections.Specialized;
+using System.IO;
 using System.Net;
 using System.Text;
 using XFrame.Util;
@@ -11,14 +12,15 @@ namespace Client.QPY.BLL
     public static class CCBll
     {
         /// <summary>
-        /// Records a call: the phone, its recording (empty for a missed call), the login's ids and whether it was answered.
+        /// Records a call: the phone, its recording (empty for a missed call; its path with this
+        /// system's separators), the login's ids and whether it was answered.
         /// A failure is logged, the call is not retried.
         /// </summary>
         public static void AddCall(string phone, string file, int rentId, int chainId, int xpartsId, int userId, bool state)
         {
             NameValueCollection fields = new NameValueCollection();
             fields["phone"] = phone;
-            fields["file"] = file ?? "";
+            fields["file"] = (file ?? "").Replace('\\', Path.DirectorySeparatorChar);
             fields["rentId"] = rentId.ToString();
             fields["chainId"] = chainId.ToString();
             fields["xpartsId"] = xpartsId.ToString();
