@@ -18,6 +18,9 @@ namespace Client.QPY.CC301
         private static readonly object s_lock = new object();
         private static readonly Dictionary<int, KeyValuePair<string, DateTime>> s_recordings = new Dictionary<int, KeyValuePair<string, DateTime>>();
         private static int s_lastHandle;
+        private static bool s_open;
+        // The window that would receive the box's events; 0 for none.
+        private static int s_eventWindow;
 
         /// <summary>
         /// The window message the box's events come in, and the event types in TBriEvent_Data.lEventType.
@@ -53,33 +56,23 @@ namespace Client.QPY.CC301
         }
 
         /// <summary>
-        /// Whether the box is open.
-        /// </summary>
-        public static bool IsOpen { get; private set; }
-
-        /// <summary>
-        /// The window that receives the box's events; 0 for none.
-        /// </summary>
-        public static int EventWindow { get; private set; }
-
-        /// <summary>
         /// Opens the box; the number of its channels.
         /// </summary>
         public static int OpenDevice()
         {
-            IsOpen = true;
+            s_open = true;
             return 1;
         }
 
         public static void CloseDevice()
         {
-            IsOpen = false;
-            EventWindow = 0;
+            s_open = false;
+            s_eventWindow = 0;
         }
 
         public static void SetEventWindow(int handle)
         {
-            EventWindow = handle;
+            s_eventWindow = handle;
         }
 
         /// <summary>
@@ -87,7 +80,7 @@ namespace Client.QPY.CC301
         /// </summary>
         public static int StartRecordFile(short channel, string file)
         {
-            if (!IsOpen)
+            if (!s_open)
             {
                 throw new InvalidOperationException("The phone box is not open.");
             }

@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Client.QPY.CC301;
 using Xunit;
@@ -45,6 +47,24 @@ namespace Tests
                 string reply;
                 Assert.True(host.Replies.TryTake(out reply, 10000));
                 Assert.Equal("{'action':'phone','phone':'13800138000'}", reply);
+            }
+        }
+
+        [Fact]
+        public void CallerIdWithoutALoginShowsTheMessageAndSendsNothing()
+        {
+            using (StandInServer server = new StandInServer())
+            using (JalnoVanHost host = new JalnoVanHost())
+            {
+                Thread caller = new Thread(() => BoxEvent(host, BriSDKLib.TBriComm.BRI_EVENT_CALLERID, "013800138000"));
+                caller.Start();
+                Form box = null;
+                Assert.True(Ui.WaitFor(() => (box = Ui.Invoke(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"))) != null));
+                Assert.Contains("当前未登录", (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                Ui.Invoke(() => box.Close());
+                caller.Join();
+                string reply;
+                Assert.False(host.Replies.TryTake(out reply, 1000));
             }
         }
 
