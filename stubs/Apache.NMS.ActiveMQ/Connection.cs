@@ -27,9 +27,11 @@ namespace Apache.NMS.ActiveMQ
         private readonly string _userName;
         private readonly string _password;
         private readonly Dictionary<string, Func<string, bool>> _listeners = new Dictionary<string, Func<string, bool>>();
+        private readonly HashSet<string> _receipts = new HashSet<string>();
         private readonly object _writeLock = new object();
         private TcpClient _client;
         private Stream _stream;
+        private Stream _input;
         private volatile bool _closed;
 
         /// <summary>
@@ -61,7 +63,8 @@ namespace Apache.NMS.ActiveMQ
         {
             _client = new TcpClient(_brokerUri.Host, _brokerUri.Port);
             _client.ReceiveTimeout = 10000;
-            _stream = new BufferedStream(_client.GetStream());
+            _stream = _client.GetStream();
+            _input = new BufferedStream(_stream);
             Send("CONNECT", "accept-version:1.2", "host:" + _brokerUri.Host, "login:" + _userName,
                 "passcode:" + _password, "client-id:" + ClientId, "heart-beat:0,0");
             Dictionary<string, string> headers;
@@ -92,7 +95,19 @@ namespace Apache.NMS.ActiveMQ
                 id = "sub-" + _listeners.Count;
                 _listeners[id] = listener;
             }
-            Send("SUBSCRIBE", "id:" + id, "destination:" + destination, "ack:client-individual");
+            // The broker's receipt tells that the subscription stands, so that a message sent
+            // after Subscribe returns is not missed.
+            Send("SUBSCRIBE", "id:" + id, "destination:" + destination, "ack:client-individual", "receipt:" + id);
+            lock (_receipts)
+            {
+                while (!_receipts.Remove(id))
+                {
+                    if (!IsStarted || !Monitor.Wait(_receipts, 10000))
+                    {
+                        throw new IOException("no receipt for the subscription to " + destination);
+                    }
+                }
+            }
         }
 
         public void Close()
@@ -142,6 +157,14 @@ namespace Apache.NMS.ActiveMQ
                         }
                         Send(handled ? "ACK" : "NACK", "id:" + headers["ack"]);
                     }
+                    else if (command == "RECEIPT")
+                    {
+                        lock (_receipts)
+                        {
+                            _receipts.Add(headers["receipt-id"]);
+                            Monitor.PulseAll(_receipts);
+                        }
+                    }
                     else if (command == "ERROR")
                     {
                         string message;
@@ -155,6 +178,10 @@ namespace Apache.NMS.ActiveMQ
                 error = error ?? e;
             }
             IsStarted = false;
+            lock (_receipts)
+            {
+                Monitor.PulseAll(_receipts);
+            }
             if (_closed)
             {
                 return;
@@ -186,7 +213,6 @@ namespace Apache.NMS.ActiveMQ
             lock (_writeLock)
             {
                 _stream.Write(bytes, 0, bytes.Length);
-                _stream.Flush();
             }
         }
 
@@ -246,7 +272,7 @@ namespace Apache.NMS.ActiveMQ
 
         private int ReadByte()
         {
-            int b = _stream.ReadByte();
+            int b = _input.ReadByte();
             if (b < 0)
             {
                 throw new IOException("the broker closed the connection");
