@@ -25,8 +25,11 @@ namespace Client.QPY.Forms
                 TextAlign = ContentAlignment.MiddleCenter,
                 Font = new Font(Font.FontFamily, 14, FontStyle.Bold)
             };
-            GradientPanel title = new GradientPanel(Color.FromArgb(0, 102, 204), Color.FromArgb(102, 178, 255))
+            Color blue = Color.FromArgb(0, 102, 204);
+            GradientPanel title = new GradientPanel(blue, Color.FromArgb(102, 178, 255))
             {
+                // The title label takes the panel's colour as its background: the gradient's start.
+                BackColor = blue,
                 Dock = DockStyle.Top,
                 Height = 30,
                 Title = "收款通知"
