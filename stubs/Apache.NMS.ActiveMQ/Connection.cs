@@ -62,20 +62,27 @@ namespace Apache.NMS.ActiveMQ
         public void Start()
         {
             _client = new TcpClient(_brokerUri.Host, _brokerUri.Port);
-            _client.ReceiveTimeout = 10000;
-            _stream = _client.GetStream();
-            _input = new BufferedStream(_stream);
-            Send("CONNECT", "accept-version:1.2", "host:" + _brokerUri.Host, "login:" + _userName,
-                "passcode:" + _password, "client-id:" + ClientId, "heart-beat:0,0");
-            Dictionary<string, string> headers;
-            string body;
-            string command = ReadFrame(out headers, out body);
-            if (command != "CONNECTED")
+            try
+            {
+                _client.ReceiveTimeout = 10000;
+                _stream = _client.GetStream();
+                _input = new BufferedStream(_stream);
+                Send("CONNECT", "accept-version:1.2", "host:" + _brokerUri.Host, "login:" + _userName,
+                    "passcode:" + _password, "client-id:" + ClientId, "heart-beat:0,0");
+                Dictionary<string, string> headers;
+                string body;
+                string command = ReadFrame(out headers, out body);
+                if (command != "CONNECTED")
+                {
+                    string message;
+                    headers.TryGetValue("message", out message);
+                    throw new IOException("broker refused the connection: " + (message ?? command));
+                }
+            }
+            catch (Exception)
             {
                 _client.Close();
-                string message;
-                headers.TryGetValue("message", out message);
-                throw new IOException("broker refused the connection: " + (message ?? command));
+                throw;
             }
             _client.ReceiveTimeout = 0;
             IsStarted = true;
