@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using Client.QPY;
@@ -46,23 +49,37 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// Waits for a PDF from the CUPS PDF printer, written since the given time, holding the text.
+        /// </summary>
+        private static bool Printed(DateTime since, string text)
+        {
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
+            return Ui.WaitFor(() => Directory.Exists(folder) && Directory.GetFiles(folder, "*.pdf")
+                .Where(f => File.GetLastWriteTime(f) >= since).Any(f =>
+                {
+                    ProcessStartInfo info = new ProcessStartInfo("pdftotext", "\"" + f + "\" -") { UseShellExecute = false, RedirectStandardOutput = true };
+                    using (Process pdftotext = Process.Start(info))
+                    {
+                        return pdftotext.StandardOutput.ReadToEnd().Contains(text);
+                    }
+                }), 30000);
+        }
+
         [Fact]
         public void RemotePrintJobFromTheBrokerReachesThePrinter()
         {
             int rid = new Random().Next(100000, 999999);
             string queue = "print_" + rid + "_" + Mac;
-            BlockingCollection<string> log = new BlockingCollection<string>();
+            DateTime start = DateTime.Now.AddSeconds(-1);
             RemotePrinter printer = new RemotePrinter();
-            printer.OnReceiveEvent += log.Add;
             try
             {
                 Assert.Equal("远程主机打印连接创建成功->" + queue, printer.PrintListen(Datas(rid, Broker, "")));
                 Assert.Equal("远程主机打印已连接，不需要重连->" + queue, printer.PrintListen(Datas(rid, Broker, "")));
                 string text = "remote job " + rid;
-                StompSend("/queue/" + queue, text);
-                string line;
-                Assert.True(log.TryTake(out line, 10000));
-                Assert.Equal("[" + queue + "]远程主机接收-->" + text, line);
+                StompSend("/queue/" + queue, "远程小票\n" + text);
+                Assert.True(Printed(start, text));
             }
             finally
             {
