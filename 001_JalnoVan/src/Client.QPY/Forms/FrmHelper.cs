@@ -1,8 +1,22 @@
+using System.Collections.Generic;
+using XFrame.Util;
+
 namespace Client.QPY.Forms
 {
-    // SKELETON: to be written (issue 8)
     public static class FrmHelper
     {
-        public static void OpenPrinterProcess(string[] args) { throw new System.NotImplementedException(); }
+        /// <summary>
+        /// Starts the barcode tool BarCode.exe from the program's folder, each argument quoted (a null
+        /// one as an empty argument).
+        /// </summary>
+        public static void OpenPrinterProcess(string[] args)
+        {
+            List<string> quoted = new List<string>();
+            foreach (string arg in args)
+            {
+                quoted.Add("\"" + _c.IfNull(arg).Replace("\"", "\\\"") + "\"");
+            }
+            AppUtil.Execute(FileUtil.CombinePath(EnvironmentUtil.FolderPath4App, "BarCode.exe"), string.Join(" ", quoted));
+        }
     }
 }

@@ -1,0 +1,27 @@
+// Stand-in for BarCode.exe, the maker's separate barcode printing tool that JalnoVan's 条码打印工具 menu
+// starts (FrmHelper.OpenPrinterProcess). It only opens a window listing the arguments it was started with.
+using System;
+using System.Windows.Forms;
+
+namespace BarCode
+{
+    internal static class Program
+    {
+        [STAThread]
+        private static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            Form form = new Form();
+            form.Text = "条码打印工具";
+            Label lblArgs = new Label();
+            lblArgs.Dock = DockStyle.Fill;
+            lblArgs.Text = "参数个数: " + args.Length;
+            foreach (string arg in args)
+            {
+                lblArgs.Text += "\r\n[" + arg + "]";
+            }
+            form.Controls.Add(lblArgs);
+            Application.Run(form);
+        }
+    }
+}
