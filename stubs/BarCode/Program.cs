@@ -13,6 +13,7 @@ namespace BarCode
             Application.EnableVisualStyles();
             Form form = new Form();
             form.Text = "条码打印工具";
+            form.StartPosition = FormStartPosition.CenterScreen;
             Label lblArgs = new Label();
             lblArgs.Dock = DockStyle.Fill;
             lblArgs.Text = "参数个数: " + args.Length;
