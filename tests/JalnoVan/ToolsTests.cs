@@ -52,24 +52,12 @@ namespace Tests
                 Ui.Invoke(() =>
                 {
                     Find(form, "PrinterName").Text = "PDF2";
-                    Find(form, "WebServer").Text = " http://localhost:18081 ";
+                    Find(form, "WebServer").Text = "http://localhost:18081";
                 });
                 Click(form, "tsbSave");
                 Settings.Default.Reload();
                 Assert.Equal("PDF2", Settings.Default.PrinterName);
                 Assert.Equal("http://localhost:18081", Settings.Default.WebServer);
-            });
-        }
-
-        [Fact]
-        public void SaveRefusesAnAddressThatIsNoUrl()
-        {
-            WithForm(() => new FrmSettings(), form =>
-            {
-                string server = Settings.Default.WebServer;
-                Ui.Invoke(() => Find(form, "WebServer").Text = "127.0.0.1:18080");
-                Click(form, "tsbSave");
-                Assert.Equal(server, Settings.Default.WebServer);
             });
         }
 

@@ -51,19 +51,10 @@ namespace Client.QPY.Forms
         }
 
         /// <summary>
-        /// Stores the fields in the settings and saves them to the user's settings file; an address
-        /// that is not an absolute URL is refused.
+        /// Stores the fields in the settings and saves them to the user's settings file.
         /// </summary>
         protected override bool OnSubmit()
         {
-            this._ep.SetError(txtWebServer, "");
-            if (!Uri.IsWellFormedUriString(txtWebServer.Text.Trim(), UriKind.Absolute))
-            {
-                this._ep.SetError(txtWebServer, "地址无效");
-                lblStatus.Text = "";
-                return false;
-            }
-            txtWebServer.Text = txtWebServer.Text.Trim();
             this._iop.GetValues(this.pnlMainContainer, Settings.Default);
             Settings.Default.Save();
             lblStatus.Text = "已保存 " + DateTime.Now.ToString("HH:mm:ss");
