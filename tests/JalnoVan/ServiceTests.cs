@@ -1,5 +1,8 @@
+using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
 using Client.QPY.Cmd;
 using Xunit;
 
@@ -7,21 +10,38 @@ namespace Tests
 {
     public class ServiceTests
     {
+        private static string Encode(string text)
+        {
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
+        }
+
+        private static object Field(JalnoVan.FrmMain form, string name)
+        {
+            return typeof(JalnoVan.FrmMain).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
         [Fact]
         public void AnswersTheWebPage()
         {
             using (JalnoVanHost host = new JalnoVanHost())
             {
                 Assert.Equal(new MacHelper().GetFirstMacAddress(), host.Send("{\"action\":\"mac\",\"datas\":\"1\"}"));
+                Assert.Null(host.Send("{\"action\":\"heartbeat\",\"datas\":\"1\",\"xid\":\"5\",\"rid\":\"" + Encode("12")
+                    + "\",\"cid\":\"" + Encode("34") + "\",\"uid\":\"7\",\"tt\":\"tok\"}", 1000));
+                Assert.Equal(12, Field(host.Form, "rentId"));
+                Assert.Equal(34, Field(host.Form, "chainId"));
+                Assert.Equal("tok", Field(host.Form, "token"));
                 Assert.Equal("success", host.Send("{\"action\":\"nosuch\",\"datas\":\"1\"}"));
-                Assert.True(Ui.WaitFor(() => host.Log.Contains("nosuch")));
+                Assert.Null(host.Send("{\"action\":\"nosuch\"}", 1000));
+                host.Client.Send("{bad");
+                Assert.True(Ui.WaitFor(() => host.Log.Contains("{bad") && host.Log.Contains("Unexpected end while parsing")), host.Log);
             }
         }
 
         [Fact]
         public void FallsBackTo26660WhenTaken()
         {
-            TcpListener taken = new TcpListener(IPAddress.Loopback, 16660);
+            TcpListener taken = new TcpListener(IPAddress.Any, 16660);
             taken.Start();
             try
             {
@@ -34,6 +54,13 @@ namespace Tests
             {
                 taken.Stop();
             }
+        }
+
+        [Fact]
+        public void DecryptsIdsAndRefusesOtherText()
+        {
+            Assert.Equal("12", Coder.Decrypt(Encode("12")));
+            Assert.Equal("", Coder.Decrypt("not base64!"));
         }
     }
 }
