@@ -36,7 +36,7 @@ namespace Fleck
     public class ListenerSocket
     {
         /// <summary>
-        /// Kept for the caller; websocket-sharp writes each frame to the socket as it is sent.
+        /// Kept for the caller only: websocket-sharp gives no hold on the sockets it accepts.
         /// </summary>
         public bool NoDelay { get; set; }
     }
@@ -56,7 +56,8 @@ namespace Fleck
         }
 
         /// <summary>
-        /// Kept for the caller; websocket-sharp's listener goes on accepting after a failed handshake.
+        /// Kept for the caller only: websocket-sharp has no restart of its listener; it goes on
+        /// accepting after a failed handshake.
         /// </summary>
         public bool RestartAfterListenError { get; set; }
 
