@@ -12,6 +12,14 @@ namespace Tests
     /// </summary>
     public class PrintTests
     {
+        /// <summary>
+        /// Digits only: the PDF's text loses letter pairs such as "ff" that print as one glyph.
+        /// </summary>
+        private static string Marker()
+        {
+            return BitConverter.ToUInt64(Guid.NewGuid().ToByteArray(), 0).ToString();
+        }
+
         private static string PdfText(string marker)
         {
             string folder = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
@@ -41,7 +49,7 @@ namespace Tests
         [Fact]
         public void PrintsWhatTheWebPageSends()
         {
-            string print = Guid.NewGuid().ToString("N"), with = Guid.NewGuid().ToString("N");
+            string print = Marker(), with = Marker();
             using (JalnoVanHost host = new JalnoVanHost())
             {
                 host.Client.Send("{\"action\":\"print\",\"datas\":\"" + print + " line 1\\n第二行\"}");
@@ -54,7 +62,7 @@ namespace Tests
         [Fact]
         public void LongReceiptTakesTwoPages()
         {
-            string marker = Guid.NewGuid().ToString("N");
+            string marker = Marker();
             string datas = string.Join("\n", Enumerable.Range(1, 100).Select(i => marker + " " + i));
             new Printer().ClientInfo(datas, "", 0);
             string text = PdfText(marker + " 100");
