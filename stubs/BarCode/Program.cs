@@ -1,5 +1,5 @@
-// Stand-in for BarCode.exe, the maker's separate barcode printing tool that JalnoVan's 条码打印工具 menu
-// starts (FrmHelper.OpenPrinterProcess). It only opens a window listing the arguments it was started with.
+// Stand-in for the window of BarCode.exe, the maker's separate barcode printing tool that JalnoVan's 条码打印工具 menu
+// starts (FrmHelper.OpenPrinterProcess) through launcher.c. It only opens a window listing the arguments it got.
 using System;
 using System.Windows.Forms;
 
