@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 using Client.QPY.Forms;
@@ -59,6 +60,14 @@ namespace Tests
                 Assert.Equal("PDF2", Settings.Default.PrinterName);
                 Assert.Equal("http://localhost:18081", Settings.Default.WebServer);
             });
+        }
+
+        [Fact]
+        public void BarCodeToolRunsAsTheProcessFrmMainLooksFor()
+        {
+            FrmHelper.OpenPrinterProcess(new string[1]);
+            Assert.True(Ui.WaitFor(() => Process.GetProcessesByName("BarCode").Length == 1));
+            Process.GetProcessesByName("BarCode")[0].Kill();
         }
 
         // A host name whose first label starts with '-' is no host name to glibc, which then asks no
