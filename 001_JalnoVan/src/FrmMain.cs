@@ -463,7 +463,7 @@ namespace JalnoVan
                         case Client.QPY.CC301.BriSDKLib.TBriComm.BRI_EVENT_HOOKDOWN: //挂机
                             str = "通道" + (data.uChannelID + 1).ToString() + "：电话机挂机";
                             //添加客户通信
-                            CCBll.AddCall(string.IsNullOrEmpty(CurrentPhone.Trim()) ? "unknown" : CurrentPhone, CurrentFile, rentId, chainId, xpartsId, userId, State);
+                            CCBll.AddCall(string.IsNullOrEmpty((CurrentPhone ?? "").Trim()) ? "unknown" : CurrentPhone, CurrentFile, rentId, chainId, xpartsId, userId, State);
                             //停止录音
                             CCHelper.stoprecfile_Click(data.uChannelID, CurrentRecHandle);
                             break;

@@ -106,6 +106,7 @@ namespace XFrame.Win.Forms {
             this.tsbClose.Name = "tsbClose";
             this.tsbClose.Size = new System.Drawing.Size(52, 22);
             this.tsbClose.Text = "关闭";
+            this.tsbClose.Click += new System.EventHandler(this.tsbClose_Click);
             // 
             // pnlMainContainer
             // 
@@ -131,6 +132,11 @@ namespace XFrame.Win.Forms {
             this.ResumeLayout(false);
             this.PerformLayout();
 
+        }
+
+        private void tsbClose_Click(object sender, System.EventArgs e)
+        {
+            this.Close();
         }
     }
 }
