@@ -23,7 +23,7 @@ namespace XFrame.Example
     /// </summary>
     public class FrmRecord : BaseItemForm
     {
-        private static readonly Record s_record = new Record { Name = "示例", Active = "1", From = DateTime.Today.AddDays(-7), To = DateTime.Today };
+        private static readonly Record _record = new Record { Name = "示例", Active = "1", From = DateTime.Today.AddDays(-7), To = DateTime.Today };
         private readonly Label lblSaved = new Label();
 
         public FrmRecord()
@@ -47,14 +47,14 @@ namespace XFrame.Example
 
         protected override bool OnRead()
         {
-            _iop.SetValues(pnlMainContainer, s_record);
+            _iop.SetValues(pnlMainContainer, _record);
             return true;
         }
 
         protected override bool OnSubmit()
         {
-            _iop.GetValues(pnlMainContainer, s_record);
-            lblSaved.Text = "已保存：" + JsonUtil.ObjectToJson(s_record);
+            _iop.GetValues(pnlMainContainer, _record);
+            lblSaved.Text = "已保存：" + JsonUtil.ObjectToJson(_record);
             JLogger.Current.Info(lblSaved.Text);
             return true;
         }

@@ -1,3 +1,4 @@
+// Stand-in for the CC301 phone recording box's SDK, BriSDKLib; see the class summary.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,12 +16,10 @@ namespace Client.QPY.CC301
     public static class BriSDKLib
     {
         private const int Rate = 8000;
-        private static readonly object s_lock = new object();
-        private static readonly Dictionary<int, KeyValuePair<string, DateTime>> s_recordings = new Dictionary<int, KeyValuePair<string, DateTime>>();
-        private static int s_lastHandle;
-        private static bool s_open;
-        // The window that would receive the box's events; 0 for none.
-        private static int s_eventWindow;
+        private static readonly object _lock = new object();
+        private static readonly Dictionary<int, KeyValuePair<string, DateTime>> _recordings = new Dictionary<int, KeyValuePair<string, DateTime>>();
+        private static int _lastHandle;
+        private static bool _open;
 
         /// <summary>
         /// The window message the box's events come in, and the event types in TBriEvent_Data.lEventType.
@@ -60,19 +59,20 @@ namespace Client.QPY.CC301
         /// </summary>
         public static int OpenDevice()
         {
-            s_open = true;
+            _open = true;
             return 1;
         }
 
         public static void CloseDevice()
         {
-            s_open = false;
-            s_eventWindow = 0;
+            _open = false;
         }
 
+        /// <summary>
+        /// The window the box would post its events to; with no box, nothing posts.
+        /// </summary>
         public static void SetEventWindow(int handle)
         {
-            s_eventWindow = handle;
         }
 
         /// <summary>
@@ -80,14 +80,14 @@ namespace Client.QPY.CC301
         /// </summary>
         public static int StartRecordFile(short channel, string file)
         {
-            if (!s_open)
+            if (!_open)
             {
                 throw new InvalidOperationException("The phone box is not open.");
             }
-            lock (s_lock)
+            lock (_lock)
             {
-                s_recordings[++s_lastHandle] = new KeyValuePair<string, DateTime>(file, DateTime.Now);
-                return s_lastHandle;
+                _recordings[++_lastHandle] = new KeyValuePair<string, DateTime>(file, DateTime.Now);
+                return _lastHandle;
             }
         }
 
@@ -97,13 +97,13 @@ namespace Client.QPY.CC301
         public static bool StopRecordFile(short channel, int handle)
         {
             KeyValuePair<string, DateTime> recording;
-            lock (s_lock)
+            lock (_lock)
             {
-                if (!s_recordings.TryGetValue(handle, out recording))
+                if (!_recordings.TryGetValue(handle, out recording))
                 {
                     return false;
                 }
-                s_recordings.Remove(handle);
+                _recordings.Remove(handle);
             }
             int bytes = (int)((DateTime.Now - recording.Value).TotalSeconds * Rate) * 2;
             using (BinaryWriter writer = new BinaryWriter(File.Create(recording.Key)))

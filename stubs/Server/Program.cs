@@ -21,7 +21,7 @@ namespace StubServer
 {
     public static class Program
     {
-        private static string s_data;
+        private static string _data;
 
         public static int Main(string[] args)
         {
@@ -30,12 +30,12 @@ namespace StubServer
                 Console.Error.WriteLine("usage: StubServer.exe PORT DATA_FOLDER");
                 return 2;
             }
-            s_data = Path.GetFullPath(args[1]);
-            Directory.CreateDirectory(s_data);
+            _data = Path.GetFullPath(args[1]);
+            Directory.CreateDirectory(_data);
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + int.Parse(args[0]) + "/");
             listener.Start();
-            Console.WriteLine("listening on http://127.0.0.1:" + args[0] + "/, data in " + s_data);
+            Console.WriteLine("listening on http://127.0.0.1:" + args[0] + "/, data in " + _data);
             while (true)
             {
                 HttpListenerContext context = listener.GetContext();
@@ -100,14 +100,14 @@ namespace StubServer
             }
             else if (names.Length == 4)
             {
-                string file = Path.Combine(s_data, "users.txt");
+                string file = Path.Combine(_data, "users.txt");
                 bool known = File.Exists(file) && File.ReadAllLines(file, Encoding.UTF8).Any(l => l.Trim() == string.Join(",", values));
                 Reply(context, 200, "text/plain", Encoding.UTF8.GetBytes(known ? "1" : "0"));
             }
             else
             {
                 string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\t" + string.Join("\t", values.Select(v => v.Replace('\t', ' ').Replace('\n', ' ')));
-                File.AppendAllText(Path.Combine(s_data, "calls.txt"), line + "\n", new UTF8Encoding(false));
+                File.AppendAllText(Path.Combine(_data, "calls.txt"), line + "\n", new UTF8Encoding(false));
                 Reply(context, 200, "text/plain", Encoding.UTF8.GetBytes("1"));
             }
         }

@@ -17,7 +17,6 @@
 #define WHDR_DONE 1
 #define WHDR_PREPARED 2
 #define WHDR_INQUEUE 16
-#define TIME_BYTES 4
 
 typedef struct __attribute__((packed))
 {
@@ -40,13 +39,10 @@ typedef struct
 {
     FILE *file;
     uint32_t bytes;
-    uint32_t volume;
 } Device;
 
 static void put32(FILE *f, uint32_t v) { fwrite(&v, 4, 1, f); }
 static void put16(FILE *f, uint16_t v) { fwrite(&v, 2, 1, f); }
-
-int waveOutGetNumDevs(void) { return 1; }
 
 int waveOutOpen(intptr_t *handle, intptr_t device, const WaveFormat *format, intptr_t callback, intptr_t instance, uint32_t flags)
 {
@@ -55,7 +51,6 @@ int waveOutOpen(intptr_t *handle, intptr_t device, const WaveFormat *format, int
     if (flags & WAVE_FORMAT_QUERY)
         return NOERROR;
     Device *d = calloc(1, sizeof(Device));
-    d->volume = 0xFFFFFFFF;
     const char *path = getenv("JALNOVAN_WAVE_OUT");
     if (path && *path && (d->file = fopen(path, "wb")))
     {
@@ -125,35 +120,5 @@ int waveOutWrite(intptr_t handle, WaveHeader *header, int size)
     return NOERROR;
 }
 
-/* Buffers never wait in a queue here, so there is nothing to pause, restart or return. */
+/* Buffers never wait in a queue here, so there is nothing to return. */
 int waveOutReset(intptr_t handle) { return handle ? NOERROR : INVALHANDLE; }
-int waveOutPause(intptr_t handle) { return handle ? NOERROR : INVALHANDLE; }
-int waveOutRestart(intptr_t handle) { return handle ? NOERROR : INVALHANDLE; }
-
-int waveOutGetPosition(intptr_t handle, uint32_t *time, int size)
-{
-    Device *d = (Device *)handle;
-    if (!d)
-        return INVALHANDLE;
-    time[0] = TIME_BYTES;
-    time[1] = d->bytes;
-    return NOERROR;
-}
-
-int waveOutSetVolume(intptr_t handle, uint32_t volume)
-{
-    Device *d = (Device *)handle;
-    if (!d)
-        return INVALHANDLE;
-    d->volume = volume;
-    return NOERROR;
-}
-
-int waveOutGetVolume(intptr_t handle, uint32_t *volume)
-{
-    Device *d = (Device *)handle;
-    if (!d)
-        return INVALHANDLE;
-    *volume = d->volume;
-    return NOERROR;
-}

@@ -66,19 +66,6 @@ namespace XFrame.Win.Controls
             }
         }
 
-        protected override void OnPaintBackground(PaintEventArgs pevent)
-        {
-            if (ColorScheme == ColorScheme.Custom && !GradientBackground.IsEmpty && ClientRectangle.Width > 0 && ClientRectangle.Height > 0)
-            {
-                using (LinearGradientBrush brush = new LinearGradientBrush(ClientRectangle, BackColor, GradientBackground, LinearGradientMode.Vertical))
-                {
-                    pevent.Graphics.FillRectangle(brush, ClientRectangle);
-                }
-                return;
-            }
-            base.OnPaintBackground(pevent);
-        }
-
         private class ToolBarGroupCollection : Collection<ToolItem>
         {
             private readonly ToolBar m_owner;
@@ -97,13 +84,6 @@ namespace XFrame.Win.Controls
                 m_owner.PerformLayout();
             }
 
-            protected override void RemoveItem(int index)
-            {
-                m_owner.Controls.Remove(this[index]);
-                base.RemoveItem(index);
-                m_owner.PerformLayout();
-            }
-
             protected override void ClearItems()
             {
                 foreach (ToolItem item in this)
@@ -112,12 +92,6 @@ namespace XFrame.Win.Controls
                 }
                 base.ClearItems();
                 m_owner.PerformLayout();
-            }
-
-            protected override void SetItem(int index, ToolItem item)
-            {
-                RemoveItem(index);
-                InsertItem(index, item);
             }
         }
     }

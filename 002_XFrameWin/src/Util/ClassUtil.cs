@@ -65,16 +65,11 @@ namespace XFrame.Util
             {
                 return _c.ToDate(value);
             }
-            if (type == typeof(bool))
-            {
-                string text = _c.IfNull(value).ToUpper();
-                return text == "Y" || text == "1" || text == "TRUE";
-            }
             if (_v.IsEmpty(value))
             {
                 return type.IsValueType ? Activator.CreateInstance(type) : null;
             }
-            return Convert.ChangeType(value, Nullable.GetUnderlyingType(type) ?? type);
+            return Convert.ChangeType(value, type);
         }
 
         public static bool CheckInherit(Type type, Type baseType)

@@ -16,7 +16,7 @@ namespace Client.QPY.Forms
             {
                 quoted.Add("\"" + _c.IfNull(arg).Replace("\"", "\\\"") + "\"");
             }
-            AppUtil.Execute(FileUtil.CombinePath(EnvironmentUtil.FolderPath4App, "BarCode.exe"), string.Join(" ", quoted));
+            AppUtil.Execute("BarCode.exe", string.Join(" ", quoted));
         }
     }
 }
