@@ -1,6 +1,7 @@
-// Stand-in for Apache.NMS.ActiveMQ.Connection, the ActiveMQ client library's connection (not
-// served here). It has only what QPYun.MQ's Consumer and RemotePrinter use, and speaks STOMP 1.2
-// over TCP to the broker (Debian's ActiveMQ opens STOMP on the port given as tcp://host:port).
+// Stand-in for the Apache.NMS ActiveMQ client (Apache.NMS and Apache.NMS.ActiveMQ, not served here):
+// only the members that QPYun.MQ's Consumer and RemotePrinter call, under the client's own names. It
+// speaks STOMP 1.2 over TCP to the broker (Debian's ActiveMQ opens STOMP on the port given as
+// tcp://host:port); sessions acknowledge automatically, as the client's CreateSession() does.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,19 +15,100 @@ namespace Apache.NMS
     /// Told of an error that broke the connection.
     /// </summary>
     public delegate void ExceptionListener(Exception exception);
+
+    public delegate void MessageListener(IMessage message);
+
+    public interface IConnection
+    {
+        /// <summary>
+        /// Set before Start.
+        /// </summary>
+        string ClientId { get; set; }
+
+        /// <summary>
+        /// True from Start until the connection is closed or lost.
+        /// </summary>
+        bool IsStarted { get; }
+
+        /// <summary>
+        /// Connects and logs in; throws when the broker can't be reached or refuses the login.
+        /// </summary>
+        void Start();
+
+        ISession CreateSession();
+
+        void Close();
+    }
+
+    public interface ISession
+    {
+        IQueue GetQueue(string name);
+
+        ITopic GetTopic(string name);
+
+        /// <summary>
+        /// Returns once the broker stands by the subscription, so that no message sent later is missed.
+        /// </summary>
+        IMessageConsumer CreateConsumer(IDestination destination);
+    }
+
+    public interface IDestination
+    {
+    }
+
+    public interface IQueue : IDestination
+    {
+    }
+
+    public interface ITopic : IDestination
+    {
+    }
+
+    public interface IMessageConsumer
+    {
+        /// <summary>
+        /// Raised on the connection's reader thread for each message; messages that came before a
+        /// listener was added are handed to it when it is.
+        /// </summary>
+        event MessageListener Listener;
+    }
+
+    public interface IMessage
+    {
+    }
+
+    public interface ITextMessage : IMessage
+    {
+        string Text { get; }
+    }
 }
 
 namespace Apache.NMS.ActiveMQ
 {
+    public class ConnectionFactory
+    {
+        private readonly Uri _brokerUri;
+
+        public ConnectionFactory(string brokerUri)
+        {
+            _brokerUri = new Uri(brokerUri);
+        }
+
+        public IConnection CreateConnection(string userName, string password)
+        {
+            return new Connection(_brokerUri, userName, password);
+        }
+    }
+
     /// <summary>
     /// One connection to a broker; messages of its subscriptions come on its own reader thread.
     /// </summary>
-    public class Connection
+    public class Connection : IConnection
     {
         private readonly Uri _brokerUri;
         private readonly string _userName;
         private readonly string _password;
-        private readonly Dictionary<string, Func<string, bool>> _listeners = new Dictionary<string, Func<string, bool>>();
+        private readonly Dictionary<string, MessageConsumer> _consumers = new Dictionary<string, MessageConsumer>();
         private readonly HashSet<string> _receipts = new HashSet<string>();
         private readonly object _writeLock = new object();
         private TcpClient _client;
@@ -35,30 +117,21 @@ namespace Apache.NMS.ActiveMQ
         private volatile bool _closed;
 
         /// <summary>
-        /// Raised on the reader thread when the broker drops the connection. While a listener
-        /// throws (its reconnect failed, the broker being still down), it is raised again 2
-        /// seconds later.
+        /// Raised once, on the reader thread, when the broker drops the connection.
         /// </summary>
         public event ExceptionListener ExceptionListener;
 
-        public Connection(Uri brokerUri, string userName, string password, string clientId)
+        internal Connection(Uri brokerUri, string userName, string password)
         {
             _brokerUri = brokerUri;
             _userName = userName;
             _password = password;
-            ClientId = clientId;
         }
 
-        public string ClientId { get; private set; }
+        public string ClientId { get; set; }
 
-        /// <summary>
-        /// True from Start until the connection is closed or lost.
-        /// </summary>
         public bool IsStarted { get; private set; }
 
-        /// <summary>
-        /// Connects and logs in; throws when the broker can't be reached or refuses the login.
-        /// </summary>
         public void Start()
         {
             _client = new TcpClient(_brokerUri.Host, _brokerUri.Port);
@@ -89,22 +162,25 @@ namespace Apache.NMS.ActiveMQ
             new Thread(Read) { IsBackground = true, Name = "STOMP " + ClientId }.Start();
         }
 
-        /// <summary>
-        /// Subscribes to a destination such as /queue/NAME or /topic/NAME. Each message body is
-        /// handed to the listener; one it returns true for is acknowledged, others (or one it
-        /// throws on) are refused (NACK) for the broker to deal with.
-        /// </summary>
-        public void Subscribe(string destination, Func<string, bool> listener)
+        public ISession CreateSession()
         {
+            return new Session(this);
+        }
+
+        /// <summary>
+        /// Subscribes to a destination such as /queue/NAME or /topic/NAME and waits for the broker's
+        /// receipt.
+        /// </summary>
+        private IMessageConsumer Subscribe(string destination)
+        {
+            MessageConsumer consumer = new MessageConsumer();
             string id;
-            lock (_listeners)
+            lock (_consumers)
             {
-                id = "sub-" + _listeners.Count;
-                _listeners[id] = listener;
+                id = "sub-" + _consumers.Count;
+                _consumers[id] = consumer;
             }
-            // The broker's receipt tells that the subscription stands, so that a message sent
-            // after Subscribe returns is not missed.
-            Send("SUBSCRIBE", "id:" + id, "destination:" + destination, "ack:client-individual", "receipt:" + id);
+            Send("SUBSCRIBE", "id:" + id, "destination:" + destination, "ack:auto", "receipt:" + id);
             lock (_receipts)
             {
                 while (!_receipts.Remove(id))
@@ -115,6 +191,7 @@ namespace Apache.NMS.ActiveMQ
                     }
                 }
             }
+            return consumer;
         }
 
         public void Close()
@@ -148,21 +225,15 @@ namespace Apache.NMS.ActiveMQ
                     string command = ReadFrame(out headers, out body);
                     if (command == "MESSAGE")
                     {
-                        Func<string, bool> listener;
-                        lock (_listeners)
+                        MessageConsumer consumer;
+                        lock (_consumers)
                         {
-                            _listeners.TryGetValue(headers["subscription"], out listener);
+                            _consumers.TryGetValue(headers["subscription"], out consumer);
                         }
-                        bool handled = false;
-                        try
+                        if (consumer != null)
                         {
-                            handled = listener != null && listener(body);
+                            consumer.Dispatch(new TextMessage(body));
                         }
-                        catch (Exception)
-                        {
-                            // Not handled: refused below.
-                        }
-                        Send(handled ? "ACK" : "NACK", "id:" + headers["ack"]);
                     }
                     else if (command == "RECEIPT")
                     {
@@ -195,16 +266,15 @@ namespace Apache.NMS.ActiveMQ
             }
             _closed = true;
             _client.Close();
-            while (ExceptionListener != null)
+            if (ExceptionListener != null)
             {
                 try
                 {
                     ExceptionListener(error);
-                    return;
                 }
                 catch (Exception)
                 {
-                    Thread.Sleep(2000);
+                    // The listener's own failure (a reconnect to a broker still down) ends here.
                 }
             }
         }
@@ -285,6 +355,106 @@ namespace Apache.NMS.ActiveMQ
                 throw new IOException("the broker closed the connection");
             }
             return b;
+        }
+
+        private class Session : ISession
+        {
+            private readonly Connection _connection;
+
+            public Session(Connection connection)
+            {
+                _connection = connection;
+            }
+
+            public IQueue GetQueue(string name)
+            {
+                return new Destination("/queue/" + name);
+            }
+
+            public ITopic GetTopic(string name)
+            {
+                return new Destination("/topic/" + name);
+            }
+
+            public IMessageConsumer CreateConsumer(IDestination destination)
+            {
+                return _connection.Subscribe(((Destination)destination).Path);
+            }
+        }
+
+        private class Destination : IQueue, ITopic
+        {
+            public readonly string Path;
+
+            public Destination(string path)
+            {
+                Path = path;
+            }
+        }
+
+        private class TextMessage : ITextMessage
+        {
+            public TextMessage(string text)
+            {
+                Text = text;
+            }
+
+            public string Text { get; private set; }
+        }
+
+        private class MessageConsumer : IMessageConsumer
+        {
+            private readonly Queue<IMessage> _pending = new Queue<IMessage>();
+            private MessageListener _listener;
+
+            public event MessageListener Listener
+            {
+                add
+                {
+                    lock (_pending)
+                    {
+                        _listener += value;
+                        while (_pending.Count > 0)
+                        {
+                            Deliver(_pending.Dequeue());
+                        }
+                    }
+                }
+                remove
+                {
+                    lock (_pending)
+                    {
+                        _listener -= value;
+                    }
+                }
+            }
+
+            public void Dispatch(IMessage message)
+            {
+                lock (_pending)
+                {
+                    if (_listener == null)
+                    {
+                        _pending.Enqueue(message);
+                    }
+                    else
+                    {
+                        Deliver(message);
+                    }
+                }
+            }
+
+            private void Deliver(IMessage message)
+            {
+                try
+                {
+                    _listener(message);
+                }
+                catch (Exception)
+                {
+                    // A listener's failure is its own; the connection goes on reading.
+                }
+            }
         }
     }
 }

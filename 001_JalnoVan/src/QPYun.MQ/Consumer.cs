@@ -1,4 +1,5 @@
 using System;
+using Apache.NMS;
 using QPYun.MQ.IThirdPartyMQ;
 using QPYun.MQ.IThirdPartyMQ.Model;
 
@@ -16,11 +17,12 @@ namespace QPYun.MQ.ActiveMQ
         public Consumer(string host, string user, string pwd, string clientId, string queueName)
         {
             _queueName = queueName;
-            Connection = new Apache.NMS.ActiveMQ.Connection(new Uri(host), user, pwd, clientId);
+            Connection = new Apache.NMS.ActiveMQ.ConnectionFactory(host).CreateConnection(user, pwd);
+            Connection.ClientId = clientId;
             Connection.Start();
         }
 
-        public Apache.NMS.ActiveMQ.Connection Connection { get; private set; }
+        public IConnection Connection { get; private set; }
 
         public bool IsStart
         {
@@ -29,8 +31,9 @@ namespace QPYun.MQ.ActiveMQ
 
         public void ListenTopic(string topic, Func<QueueMessage, bool> onMessage)
         {
-            string destination = string.IsNullOrEmpty(topic) ? "/queue/" + _queueName : "/topic/" + topic;
-            Connection.Subscribe(destination, body => onMessage(new QueueMessage { Msg = body }));
+            ISession session = Connection.CreateSession();
+            IDestination destination = string.IsNullOrEmpty(topic) ? (IDestination)session.GetQueue(_queueName) : session.GetTopic(topic);
+            session.CreateConsumer(destination).Listener += message => onMessage(new QueueMessage { Msg = ((ITextMessage)message).Text });
         }
 
         public void CloseConnection()
