@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Windows.Forms;
 using WebSocketSharp;
 
@@ -46,6 +47,20 @@ namespace Tests
         public string Log
         {
             get { return Ui.Invoke(() => Form.Controls["txtmsg"].Text); }
+        }
+
+        /// <summary>
+        /// Clicks an item of the window's menu, such as 帮助/远程主机重连.
+        /// </summary>
+        public void Click(string menu, string item)
+        {
+            Click(Form, menu, item);
+        }
+
+        public static void Click(JalnoVan.FrmMain form, string menu, string item)
+        {
+            Ui.Invoke(() => form.Menu.MenuItems.Cast<MenuItem>().First(m => m.Text == menu)
+                .MenuItems.Cast<MenuItem>().First(m => m.Text == item).PerformClick());
         }
 
         public void Dispose()

@@ -20,7 +20,7 @@ namespace Tests
             return BitConverter.ToUInt64(Guid.NewGuid().ToByteArray(), 0).ToString();
         }
 
-        private static string PdfText(string marker)
+        internal static string PdfText(string marker)
         {
             string folder = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
             DateTime start = DateTime.Now.AddMinutes(-1);

@@ -1,19 +1,21 @@
 using System;
-using System.Collections.Concurrent;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
-using Client.QPY;
+using System.Threading;
+using System.Windows.Forms;
 using Client.QPY.Cmd;
+using Client.QPY.Forms;
 using JalnoVan;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
-    /// Remote printing and payment notices through the ActiveMQ broker on 127.0.0.1:61613.
+    /// Remote printing and payment notices that the web page starts, through the ActiveMQ broker on
+    /// 127.0.0.1:61613.
     /// </summary>
     public class RemoteMqTests
     {
@@ -49,62 +51,67 @@ namespace Tests
             }
         }
 
-        /// <summary>
-        /// Waits for a PDF from the CUPS PDF printer, written since the given time, holding the text.
-        /// </summary>
-        private static bool Printed(DateTime since, string text)
+        private static void Send(JalnoVanHost host, string action, string datas)
         {
-            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
-            return Ui.WaitFor(() => Directory.Exists(folder) && Directory.GetFiles(folder, "*.pdf")
-                .Where(f => File.GetLastWriteTime(f) >= since).Any(f =>
-                {
-                    ProcessStartInfo info = new ProcessStartInfo("pdftotext", "\"" + f + "\" -") { UseShellExecute = false, RedirectStandardOutput = true };
-                    using (Process pdftotext = Process.Start(info))
-                    {
-                        return pdftotext.StandardOutput.ReadToEnd().Contains(text);
-                    }
-                }), 30000);
+            host.Client.Send(JsonConvert.SerializeObject(new { action, datas }));
         }
 
         [Fact]
-        public void RemotePrintJobFromTheBrokerReachesThePrinter()
+        public void RemotePrintJobReachesThePrinterThroughARenewedConnection()
         {
             int rid = new Random().Next(100000, 999999);
             string queue = "print_" + rid + "_" + Mac;
-            DateTime start = DateTime.Now.AddSeconds(-1);
-            RemotePrinter printer = new RemotePrinter();
-            try
+            using (JalnoVanHost host = new JalnoVanHost())
             {
-                Assert.Equal("远程主机打印连接创建成功->" + queue, printer.PrintListen(Datas(rid, Broker, "")));
-                Assert.Equal("远程主机打印已连接，不需要重连->" + queue, printer.PrintListen(Datas(rid, Broker, "")));
-                string text = "remote job " + rid;
-                StompSend("/queue/" + queue, "远程小票\n" + text);
-                Assert.True(Printed(start, text));
-            }
-            finally
-            {
-                RemotePrinter.cons[queue].Conn.CloseConnection();
+                try
+                {
+                    Send(host, "remoteprinter", Datas(rid, Broker, ""));
+                    Send(host, "remoteprinter", Datas(rid, Broker, ""));
+                    Assert.True(Ui.WaitFor(() => host.Log.Contains("远程主机打印已连接，不需要重连->" + queue)), host.Log);
+                    Assert.Contains("远程主机打印连接创建成功->" + queue, host.Log);
+                    host.Click("文件", "显示远程监听");
+                    host.Click("帮助", "远程主机重连");
+                    Assert.True(Ui.WaitFor(() => host.Log.Contains("订阅头:" + queue + ",状态:正常,连接次数:1")
+                        && host.Log.Contains("订阅头:" + queue + ",状态:正常,连接次数:2")), host.Log);
+                    string text = "remote job " + rid;
+                    StompSend("/queue/" + queue, "远程小票\n" + text);
+                    Assert.Contains(text, PrintTests.PdfText(text));
+                }
+                finally
+                {
+                    RemoteConnection connection;
+                    if (RemotePrinter.cons.TryGetValue(queue, out connection))
+                    {
+                        connection.Conn.CloseConnection();
+                    }
+                }
             }
         }
 
         [Fact]
-        public void PaymentMessageReachesOnReceiveEvent()
+        public void PaymentNoticeShowsAndSpeaksUntilClosed()
         {
             int rid = new Random().Next(100000, 999999);
-            BlockingCollection<string> notices = new BlockingCollection<string>();
-            PaymentNotification notification = new PaymentNotification();
-            notification.OnReceiveEvent += notices.Add;
-            try
+            string played = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".wav");
+            Environment.SetEnvironmentVariable("JALNOVAN_WAVE_OUT", played);
+            using (StandInServer server = new StandInServer())
+            using (JalnoVanHost host = new JalnoVanHost())
             {
-                Assert.Equal("收款通知连接创建成功->pay_" + rid, notification.Listen(Datas(rid, Broker, "")));
-                StompSend("/topic/pay_" + rid, "收款100元&_&收款一百元&_&http://127.0.0.1:1");
-                string notice;
-                Assert.True(notices.TryTake(out notice, 10000));
-                Assert.Equal("收款100元&_&收款一百元&_&http://127.0.0.1:1", notice);
-            }
-            finally
-            {
-                notification.StopListen();
+                Send(host, "payment_notification", Datas(rid, Broker, ""));
+                Assert.True(Ui.WaitFor(() => host.Log.Contains("收款通知连接创建成功->pay_" + rid)), host.Log);
+                StompSend("/topic/pay_" + rid, "收款100元&_&收款一百元&_&" + server.Url);
+                FrmNotifyForm notice = null;
+                Assert.True(Ui.WaitFor(() => (notice = Ui.Invoke(() => Application.OpenForms.OfType<FrmNotifyForm>().FirstOrDefault(f => f.Visible))) != null, 20000));
+                Assert.Equal("收款100元", Ui.Invoke(() => notice.ShowMessage));
+                Assert.True(new FileInfo(played).Length > 44);
+                File.Delete(played);
+                Ui.Invoke(() => notice.CloseWin());
+
+                Send(host, "close_payment_notification", "1");
+                Assert.Equal("success", host.Send("{\"action\":\"other\",\"datas\":\"1\"}"));
+                StompSend("/topic/pay_" + rid, "收款200元&_&收款二百元&_&" + server.Url);
+                Thread.Sleep(2000);
+                Assert.False(Ui.Invoke(() => notice.Visible) || File.Exists(played));
             }
         }
 

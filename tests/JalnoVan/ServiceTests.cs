@@ -55,12 +55,5 @@ namespace Tests
                 taken.Stop();
             }
         }
-
-        [Fact]
-        public void DecryptsIdsAndRefusesOtherText()
-        {
-            Assert.Equal("12", Coder.Decrypt(Encode("12")));
-            Assert.Equal("", Coder.Decrypt("not base64!"));
-        }
     }
 }

@@ -1,11 +1,9 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using Client.QPY.CC301;
 using Xunit;
@@ -56,13 +54,7 @@ namespace Tests
             using (StandInServer server = new StandInServer())
             using (JalnoVanHost host = new JalnoVanHost())
             {
-                Thread caller = new Thread(() => BoxEvent(host, BriSDKLib.TBriComm.BRI_EVENT_CALLERID, "013800138000"));
-                caller.Start();
-                Form box = null;
-                Assert.True(Ui.WaitFor(() => (box = Ui.Invoke(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"))) != null));
-                Assert.Contains("当前未登录", (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                Ui.Invoke(() => box.Close());
-                caller.Join();
+                Assert.Contains("当前未登录", Ui.CloseMessageBox(() => BoxEvent(host, BriSDKLib.TBriComm.BRI_EVENT_CALLERID, "013800138000")));
                 string reply;
                 Assert.False(host.Replies.TryTake(out reply, 1000));
             }
@@ -89,6 +81,35 @@ namespace Tests
 
                 BoxEvent(host, BriSDKLib.TBriComm.BRI_EVENT_STOPINGCALL);
                 Assert.EndsWith("\t13800138000\t\t0\t0\t0\t0\t0\n", server.Calls);
+            }
+        }
+
+        [Fact]
+        public void HangUpWithNoNumberKeepsTheRecordingAsUnknown()
+        {
+            string folder = CCHelper.DirectorySound + "unknown";
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+            using (StandInServer server = new StandInServer())
+            using (JalnoVanHost host = new JalnoVanHost())
+            {
+                BoxEvent(host, BriSDKLib.TBriComm.BRI_EVENT_RING_HOOKOFF);
+                BoxEvent(host, BriSDKLib.TBriComm.BRI_EVENT_HOOKDOWN);
+                Assert.Single(Directory.GetFiles(folder, "*.wav"));
+                Assert.Contains("\tunknown\t" + host.Form.CurrentFile.Replace('\\', '/') + "\t", server.Calls);
+            }
+        }
+
+        [Fact]
+        public void RecordingsListClosesOnItsCloseButton()
+        {
+            using (JalnoVanHost host = new JalnoVanHost())
+            {
+                Form list = Ui.Modal(() => host.Click("文件", "电话录音记录"), "SoundList",
+                    form => ((ToolStrip)form.Controls["tsTools"]).Items["tsbClose"].PerformClick());
+                Assert.NotNull(list);
             }
         }
 

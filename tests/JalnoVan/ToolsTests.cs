@@ -62,12 +62,28 @@ namespace Tests
             });
         }
 
+        /// <summary>
+        /// The window is not shown: a WebSocket server open while BarCode starts and ends may close its
+        /// connection first, and Mono's port check then takes 16660 for taken.
+        /// </summary>
         [Fact]
-        public void BarCodeToolRunsAsTheProcessFrmMainLooksFor()
+        public void BarCodeToolStartsOnceAndASecondStartIsRefused()
         {
-            FrmHelper.OpenPrinterProcess(new string[1]);
-            Assert.True(Ui.WaitFor(() => Process.GetProcessesByName("BarCode").Length == 1));
-            Process.GetProcessesByName("BarCode")[0].Kill();
+            JalnoVan.FrmMain main = Ui.Invoke(() => new JalnoVan.FrmMain());
+            try
+            {
+                JalnoVanHost.Click(main, "工具", "条码打印工具");
+                Assert.True(Ui.WaitFor(() => Process.GetProcessesByName("BarCode").Length == 1));
+                Assert.Equal("亲,打印工具已在运行,不能再次开启！", Ui.CloseMessageBox(() => JalnoVanHost.Click(main, "工具", "条码打印工具")));
+                Assert.Single(Process.GetProcessesByName("BarCode"));
+            }
+            finally
+            {
+                // BarCode waits for its window, BarCodeWindow.exe under mono; ending the window ends both.
+                Process.Start("pkill", "-f BarCodeWindow.exe").WaitForExit();
+                Ui.WaitFor(() => Process.GetProcessesByName("BarCode").Length == 0);
+                Ui.Invoke(() => main.Dispose());
+            }
         }
 
         // A host name whose first label starts with '-' is no host name to glibc, which then asks no

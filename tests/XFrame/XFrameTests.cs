@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Newtonsoft.Json;
+using XFrame.Example;
 using XFrame.Util;
 using XFrame.Win;
 using XFrame.Win.Controls;
@@ -32,8 +34,9 @@ namespace Tests
             string folder = Path.Combine(EnvironmentUtil.FolderPath4App, "Config");
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "Menu.config"), "<menus><!-- c --><menu name='甲'>" +
-                "<item id='item' name='记录' assembly='Tests' class='Tests.XItemForm' parameter='p1' /></menu>" +
-                "<menu name='乙'><item id='arr' name='计算' assembly='Tests' class='Tests.XArrangeForm' mode='NewMain' /></menu></menus>");
+                "<item id='item' name='记录' assembly='XFrame.Example' class='XFrame.Example.FrmRecord' parameter='p1' />" +
+                "<item id='gate' name='须登录' assembly='Tests' class='Tests.MustLoginForm' /></menu>" +
+                "<menu name='乙'><item id='arr' name='计数' assembly='XFrame.Example' class='XFrame.Example.FrmCount' mode='NewMain' /></menu></menus>");
             return Ui.Invoke(() =>
             {
                 App app = new App();
@@ -68,7 +71,7 @@ namespace Tests
                 Assert.True(bar.ToolBarGroups[1].Expand && !bar.ToolBarGroups[0].Expand);
 
                 DoubleClick(main, 0, 0);
-                XItemForm child = Assert.IsType<XItemForm>(Assert.Single(main.MdiChildren));
+                FrmRecord child = Assert.IsType<FrmRecord>(Assert.Single(main.MdiChildren));
                 Assert.Equal(new[] { "item", "记录", "p1" }, new[] { child.Name, child.Text, child.Parameter });
                 DoubleClick(main, 0, 0);
                 Assert.Same(child, Assert.Single(main.MdiChildren));
@@ -88,7 +91,7 @@ namespace Tests
             Ui.Invoke(() =>
             {
                 DoubleClick(main, 1, 0);
-                Form form = Assert.IsType<XArrangeForm>(Application.OpenForms["arr"]);
+                Form form = Assert.IsType<FrmCount>(Application.OpenForms["arr"]);
                 Assert.False(main.Visible);
                 Assert.Empty(main.MdiChildren);
                 form.Close();
@@ -98,28 +101,55 @@ namespace Tests
         }
 
         [Fact]
+        public void FormThatMustLoginIsRefusedOrAsksForTheLoginFirst()
+        {
+            FrmMain main = ShowMain();
+            App app = App.Current<App>();
+            Assert.Equal("您需要登录系统才能操作此功能", Ui.CloseMessageBox(() => DoubleClick(main, 0, 1)));
+            Ui.Invoke(() =>
+            {
+                Assert.Empty(main.MdiChildren);
+                app.LoginForm = new LoginForm { Answer = DialogResult.Cancel };
+                DoubleClick(main, 0, 1);
+                Assert.Empty(main.MdiChildren);
+                app.LoginForm = new LoginForm { Answer = DialogResult.OK };
+                DoubleClick(main, 0, 1);
+                Assert.IsType<MustLoginForm>(Assert.Single(main.MdiChildren)).Close();
+                // Logged in, the form opens without asking: this login form would refuse.
+                app.IsLogined = true;
+                app.LoginForm = new LoginForm { Answer = DialogResult.Cancel };
+                DoubleClick(main, 0, 1);
+                Assert.IsType<MustLoginForm>(Assert.Single(main.MdiChildren));
+                main.Close();
+            });
+        }
+
+        /// <summary>
+        /// FrmRecord reads the example's record into its fields and 保存 writes them back.
+        /// </summary>
+        [Fact]
         public void ItemFormReadsAndSubmitsThroughIOProvider()
         {
-            XItemForm form = Ui.Invoke(() =>
+            FrmRecord form = Ui.Invoke(() =>
             {
-                XItemForm f = new XItemForm();
-                f.Record = new XRecord { Name = "甲", Active = "1", From = D1, To = D2 };
+                FrmRecord f = new FrmRecord();
                 f.Show();
                 return f;
             });
             Ui.Invoke(() =>
             {
-                Assert.Equal("甲", form.Box.Text);
-                Assert.True(form.Check.Checked);
-                Assert.Equal(new[] { D1, D2 }, new[] { form.Period.MinDate, form.Period.MaxDate });
+                Assert.Equal("示例", Find<TextBox>(form).Text);
+                Assert.True(Find<CheckBox>(form).Checked);
+                Assert.Equal(new[] { DateTime.Today.AddDays(-7), DateTime.Today }, new[] { Find<DatePeriod>(form).MinDate, Find<DatePeriod>(form).MaxDate });
 
-                form.Box.Text = "乙";
-                form.Check.Checked = false;
-                form.Period.MinDate = D2;
-                form.Press("tsbSave");
-                Assert.Equal("乙", form.Record.Name);
-                Assert.Equal("0", form.Record.Active);
-                Assert.Equal(D2, form.Record.From);
+                Find<TextBox>(form).Text = "乙";
+                Find<CheckBox>(form).Checked = false;
+                Find<DatePeriod>(form).MinDate = D2;
+                Find<ToolStrip>(form).Items["tsbSave"].PerformClick();
+                string saved = Find<TextBox>(form).Parent.Controls.Cast<Control>().Select(c => c.Text).First(t => t.StartsWith("已保存："));
+                XFrame.Example.Record record = JsonConvert.DeserializeObject<XFrame.Example.Record>(saved.Substring("已保存：".Length));
+                Assert.Equal(new[] { "乙", "0" }, new[] { record.Name, record.Active });
+                Assert.Equal(D2, record.From);
                 form.Close();
             });
         }
@@ -129,16 +159,18 @@ namespace Tests
         {
             Ui.Invoke(() =>
             {
-                XItemForm form = new XItemForm();
-                form.Period.MaxDate = D2;
-                form.Check.Checked = true;
-                form.Iop.SetValues(form.Fields, new Dictionary<string, object> { { "From", D1 }, { "Active", "x" } });
-                Assert.Equal(D1, form.Period.MinDate);
-                Assert.Equal(Define.MIN_DATETIME, form.Period.MaxDate);
-                Assert.True(form.Check.Checked);
+                FrmRecord form = new FrmRecord();
+                IOProvider iop = (IOProvider)typeof(BaseForm).GetField("_iop", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                Control fields = Find<TextBox>(form).Parent;
+                Find<DatePeriod>(form).MaxDate = D2;
+                Find<CheckBox>(form).Checked = true;
+                iop.SetValues(fields, new Dictionary<string, object> { { "From", D1 }, { "Active", "x" } });
+                Assert.Equal(D1, Find<DatePeriod>(form).MinDate);
+                Assert.Equal(Define.MIN_DATETIME, Find<DatePeriod>(form).MaxDate);
+                Assert.True(Find<CheckBox>(form).Checked);
 
-                form.Iop.SetValues(form.Fields, new Dictionary<string, object> { { "Active", "x,0" } });
-                Dictionary<string, object> values = form.Iop.GetValues(form.Fields);
+                iop.SetValues(fields, new Dictionary<string, object> { { "Active", "x,0" } });
+                Dictionary<string, object> values = iop.GetValues(fields);
                 Assert.Equal("0", values["Active"]);
                 Assert.Equal(D1, values["From"]);
                 Assert.False(values.ContainsKey("To"));
@@ -149,22 +181,45 @@ namespace Tests
         [Fact]
         public void ArrangeFormRunsStopsAndStartsAgain()
         {
-            XArrangeForm form = Ui.Invoke(() =>
+            FrmCount form = Ui.Invoke(() =>
             {
-                XArrangeForm f = new XArrangeForm();
+                FrmCount f = new FrmCount();
                 f.Show();
                 return f;
             });
+            Func<string, ToolStripItem> item = name => Find<ToolStrip>(form).Items[name];
             for (int run = 0; run < 2; run++)
             {
-                Ui.Invoke(() => form.Item("tsbStart").PerformClick());
-                Assert.True(Ui.WaitFor(() => Ui.Invoke(() => form.Messages.Contains("step 3"))));
-                Assert.True(Ui.Invoke(() => form.Item("tsbCancel").Available && !form.Item("tsbStart").Available));
-                Ui.Invoke(() => form.Item("tsbCancel").PerformClick());
-                Assert.True(Ui.WaitFor(() => Ui.Invoke(() => form.Messages.Contains("已停止"))));
-                Assert.True(Ui.Invoke(() => form.Item("tsbStart").Available));
+                Ui.Invoke(() => item("tsbStart").PerformClick());
+                Assert.True(Ui.WaitFor(() => Ui.Invoke(() => Find<RichTextBox>(form).Text.Contains("第 2 步"))));
+                Assert.True(Ui.Invoke(() => item("tsbCancel").Available && !item("tsbStart").Available));
+                Ui.Invoke(() => item("tsbCancel").PerformClick());
+                Assert.True(Ui.WaitFor(() => Ui.Invoke(() => Find<RichTextBox>(form).Text.Contains("已停止"))));
+                Assert.True(Ui.Invoke(() => item("tsbStart").Available));
             }
             Ui.Invoke(() => form.Close());
+        }
+    }
+
+    public class MustLoginForm : BaseForm
+    {
+        public override bool IsMustLogin
+        {
+            get { return true; }
+        }
+    }
+
+    /// <summary>
+    /// Answers as soon as it is shown.
+    /// </summary>
+    public class LoginForm : Form
+    {
+        public DialogResult Answer;
+
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            DialogResult = Answer;
         }
     }
 }
