@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using WebSocketSharp;
 
@@ -15,8 +16,13 @@ namespace Tests
         public readonly JalnoVan.FrmMain Form;
         public readonly WebSocket Client;
         public readonly BlockingCollection<string> Replies = new BlockingCollection<string>();
+        /// <summary>
+        /// The port the window listens on: 16660, or 26660 when that is taken. Under Mono an earlier
+        /// window's connection that its server closed first keeps 16660 taken for a minute (TIME_WAIT).
+        /// </summary>
+        public readonly int Port;
 
-        public JalnoVanHost(int port = 16660)
+        public JalnoVanHost()
         {
             Form = Ui.Invoke(() =>
             {
@@ -25,7 +31,8 @@ namespace Tests
                 form.Show();
                 return form;
             });
-            Client = new WebSocket("ws://127.0.0.1:" + port);
+            Port = (int)typeof(JalnoVan.FrmMain).GetField("_port", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+            Client = new WebSocket("ws://127.0.0.1:" + Port);
             Client.OnMessage += (s, e) => Replies.Add(e.Data);
             Ui.WaitFor(() =>
             {

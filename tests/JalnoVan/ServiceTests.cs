@@ -45,8 +45,9 @@ namespace Tests
             taken.Start();
             try
             {
-                using (JalnoVanHost host = new JalnoVanHost(26660))
+                using (JalnoVanHost host = new JalnoVanHost())
                 {
+                    Assert.Equal(26660, host.Port);
                     Assert.Equal("success", host.Send("{\"action\":\"x\",\"datas\":\"1\"}"));
                 }
             }

@@ -62,10 +62,6 @@ namespace Tests
             });
         }
 
-        /// <summary>
-        /// The window is not shown: a WebSocket server open while BarCode starts and ends may close its
-        /// connection first, and Mono's port check then takes 16660 for taken.
-        /// </summary>
         [Fact]
         public void BarCodeToolStartsOnceAndASecondStartIsRefused()
         {
