@@ -15,9 +15,8 @@ namespace XFrame.Example
         private static void Main()
         {
             Application.EnableVisualStyles();
-            // FrmMain reads the current App while it builds, so it is set first.
+            // FrmMain makes the App current as it builds.
             App app = new App();
-            App.SetCurrent(app);
             JLogger.Current.Info("示例程序启动");
             Application.Run(new FrmMain(app));
         }

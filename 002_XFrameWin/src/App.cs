@@ -5,7 +5,8 @@ namespace XFrame.Win
 {
     /// <summary>
     /// The running application: its main window, colors, login form and tray icon. FrmMain reads
-    /// the current one while it builds, so SetCurrent comes before it.
+    /// the current one while it builds: FrmMain(app) makes app current first, the parameterless
+    /// FrmMain needs SetCurrent before it.
     /// </summary>
     public class App
     {

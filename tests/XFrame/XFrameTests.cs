@@ -10,6 +10,7 @@ using XFrame.Util;
 using XFrame.Win;
 using XFrame.Win.Controls;
 using XFrame.Win.Forms;
+using XFrame.Win.IO4UI;
 using Xunit;
 using ToolBar = XFrame.Win.Controls.ToolBar;
 
@@ -39,9 +40,9 @@ namespace Tests
                 "<menu name='乙'><item id='arr' name='计数' assembly='XFrame.Example' class='XFrame.Example.FrmCount' mode='NewMain' /></menu></menus>");
             return Ui.Invoke(() =>
             {
-                App app = new App();
-                App.SetCurrent(app);
-                FrmMain main = new FrmMain(app);
+                // No App is current yet: FrmMain(app) makes its own current.
+                App.SetCurrent(null);
+                FrmMain main = new FrmMain(new App());
                 main.Show();
                 return main;
             });
@@ -174,7 +175,18 @@ namespace Tests
                 Assert.Equal("0", values["Active"]);
                 Assert.Equal(D1, values["From"]);
                 Assert.False(values.ContainsKey("To"));
+                IO4DatePeriod.Instance.Lock(Find<DatePeriod>(form), true);
+                Assert.False(Find<DatePeriod>(form).Enabled);
                 form.Dispose();
+
+                // With no container there is no ErrorProvider: the later control of a name is dropped.
+                IOProvider bare = new IOProvider();
+                Panel panel = new Panel();
+                TextBox first = new TextBox { Text = "a" }, second = new TextBox { Text = "b" };
+                panel.Controls.AddRange(new Control[] { first, second });
+                bare.SetIOProperty(first, new IOProperty("Name", ""));
+                bare.SetIOProperty(second, new IOProperty("Name", ""));
+                Assert.Equal("a", bare.GetValues(panel)["Name"]);
             });
         }
 

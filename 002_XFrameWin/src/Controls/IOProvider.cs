@@ -278,7 +278,7 @@ namespace XFrame.Win.Controls {
                                 if (!values.ContainsKey(property.Name)) {
                                     values.Add(_name, objs[i]);
                                 } else {
-                                    this.ErrorProvider.SetError(control, "有相同的属性名称存在");
+                                    this.ErrorProvider?.SetError(control, "有相同的属性名称存在");
                                 }
                             }
                         }
@@ -287,8 +287,8 @@ namespace XFrame.Win.Controls {
 							values.Add(property.Name, obj);
 						}else{
                             // The later control with a duplicate name is flagged on the
-                            // ErrorProvider, and its value is dropped.
-                            this.ErrorProvider.SetError(control, "有相同的属性名称存在");
+                            // ErrorProvider, when there is one, and its value is dropped.
+                            this.ErrorProvider?.SetError(control, "有相同的属性名称存在");
 						}
                     }
                 }

@@ -29,8 +29,7 @@ namespace XFrame.Win.Forms
         public FrmMain()
         {
             InitializeComponent();
-            // InitializeForm reads App.Current<App>() for colors. The App-taking constructor calls
-            // SetCurrent only after this runs, so a current App must already exist.
+            // InitializeForm reads App.Current<App>() for colors, so a current App must already exist.
             this.InitializeForm();
         }
 
@@ -39,10 +38,12 @@ namespace XFrame.Win.Forms
         /// </summary>
         /// <param name="app"></param>
         public FrmMain(App app)
-            : this()
         {
-            app.MainForm = this;
+            // The App becomes current before InitializeForm reads its colors.
             App.SetCurrent(app);
+            InitializeComponent();
+            this.InitializeForm();
+            app.MainForm = this;
         }
 
         #region Dispose
@@ -432,6 +433,7 @@ namespace XFrame.Win.Forms
             {
                 newForm.StartPosition = FormStartPosition.CenterParent;
                 newForm.ShowDialog();
+                newForm.Dispose();
             }
             else if (menu.Mode == "NewMain")
             {
@@ -490,7 +492,7 @@ namespace XFrame.Win.Forms
             foreach (TreeNode node in nodes)
             {
                 // Every node is reset first, so a null form clears all highlights. A match needs
-                // both the class full name and the title. Nested nodes are not visited.
+                // both the class full name and the title. Nested nodes are visited the same way.
                 node.BackColor = SystemColors.Window;
                 menu = node.Tag as SysMenu;
                 if (_v.IsNotNull(form) && _v.IsNotNull(menu) && menu.Class.Equals(form.GetType().FullName) && menu.Name.Equals(form.Text))
@@ -498,6 +500,7 @@ namespace XFrame.Win.Forms
                     node.BackColor = Color.FromArgb(255, 228, 186);
                     flag = true;
                 }
+                flag = SetMenuSelected(node.Nodes, form) || flag;
             }
             return flag;
         }
@@ -506,12 +509,14 @@ namespace XFrame.Win.Forms
         private void OpenFolder(string folder)
         {
             string path = FileUtil.CombinePath(EnvironmentUtil.FolderPath4App, folder);
-            OpenFileDialog dialog = new OpenFileDialog();
-            dialog.InitialDirectory = path;
-            if (dialog.ShowDialog() == DialogResult.OK)
+            using (OpenFileDialog dialog = new OpenFileDialog())
             {
-                // The chosen file opens in notepad whatever its type.
-                AppUtil.Execute("notepad.exe", dialog.FileName);
+                dialog.InitialDirectory = path;
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    // The chosen file opens in notepad whatever its type.
+                    AppUtil.Execute("notepad.exe", dialog.FileName);
+                }
             }
         }
 

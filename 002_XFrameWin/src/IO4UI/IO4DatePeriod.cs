@@ -44,11 +44,11 @@ namespace XFrame.Win.IO4UI{
 			List<object> list = new List<object>();
 
             if (_v.IsNotNull(value) && value is List<object>) {
-                list = (List<object>)value;
+                list = new List<object>((List<object>)value);
             }
 
-            // Two nulls are appended so that indexes 0 and 1 always exist. With a missing, empty
-            // or non-list value, both dates are read from null.
+            // Two nulls are appended to a copy, so that indexes 0 and 1 always exist and the caller's
+            // list stays as it is. With a missing, empty or non-list value, both dates are read from null.
             list.Add(null);
             list.Add(null);
 
@@ -62,7 +62,7 @@ namespace XFrame.Win.IO4UI{
 		}
 
 		public void Lock(DatePeriod control, bool locked){
-			control.Enabled = locked;
+			control.Enabled = !locked;
 		}
 
 	}
