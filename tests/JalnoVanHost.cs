@@ -72,7 +72,6 @@ namespace Tests
 
         public void Dispose()
         {
-            // ServerClose stops the server only while a connection is open, so it comes first.
             Ui.Invoke(() => Form.ServerClose());
             Client.Close();
             Ui.Invoke(() => Form.Dispose());

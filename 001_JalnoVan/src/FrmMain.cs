@@ -160,16 +160,16 @@ namespace JalnoVan
             {
                 socket.OnOpen = () =>
                 {
-                    _sockets.Add(socket);
+                    lock (_sockets) _sockets.Add(socket);
                     ShowMessage("连接成功！当前连接数：" + _sockets.Count);
                 };
                 socket.OnClose = () =>
                 {
-                    _sockets.Remove(socket);
+                    lock (_sockets) _sockets.Remove(socket);
                 };
                 socket.OnError = (e) =>
                 {
-                    _sockets.Remove(socket);
+                    lock (_sockets) _sockets.Remove(socket);
                     ShowMessage("服务异常！" + e.Message);
                     JLogger.Current.Error(e.Message, e);
                 };
@@ -200,7 +200,8 @@ namespace JalnoVan
             if (isuse)
                 _port = 26660;
             
-            string serverLocation = "ws://0.0.0.0:" + _port;
+            //只监听本机,其他主机不能连接
+            string serverLocation = "ws://127.0.0.1:" + _port;
             server = new WebSocketServer(serverLocation, false);
 
             server.RestartAfterListenError = true;
@@ -211,12 +212,16 @@ namespace JalnoVan
         public void ServerClose()
         {
             ShowMessage("关闭监听服务");
-            if (_sockets == null || _sockets.Count == 0) return;
-            //输出清单
-            for (var i = 0; i < _sockets.Count; i++)
-            {
-                _sockets[i].Close();
-            }
+            //没有连接时也要关闭服务
+            if (_sockets != null)
+                lock (_sockets)
+                {
+                    //输出清单
+                    for (var i = 0; i < _sockets.Count; i++)
+                    {
+                        _sockets[i].Close();
+                    }
+                }
             if(server != null)
                 server.Dispose();
         }
@@ -227,11 +232,12 @@ namespace JalnoVan
             if (_sockets == null || _sockets.Count == 0) return;
 
             //输出清单
-            foreach (var socket in _sockets)
-            {
-                socket.Send(data);
-                break;
-            }            
+            lock (_sockets)
+                foreach (var socket in _sockets)
+                {
+                    socket.Send(data);
+                    break;
+                }
         }
 
         public void ShowCookies()
@@ -241,10 +247,11 @@ namespace JalnoVan
             if (_sockets == null || _sockets.Count == 0) return;
             try
             {
-                for (var i = 0; i < _sockets.Count; i++)
-                {
-                    ShowMessage(i + "：" + JsonUtil.ObjectToJson(_sockets[i].ConnectionInfo.Cookies));
-                }
+                lock (_sockets)
+                    for (var i = 0; i < _sockets.Count; i++)
+                    {
+                        ShowMessage(i + "：" + JsonUtil.ObjectToJson(_sockets[i].ConnectionInfo.Cookies));
+                    }
             }
             catch (Exception ex)
             {
@@ -323,7 +330,7 @@ namespace JalnoVan
                         });
                         Thread t = new Thread(st);
                         t.Start();
-                        t.Join(5);
+                        t.Join();//关闭完成后再启动
                         CCHelper.monitorPhoneOpt(true, (int)this.Handle);
                         ShowMessage("启动电话监听设备！");
                     }
@@ -398,6 +405,7 @@ namespace JalnoVan
         public void ShowPayNotify(string msg)
         {
             string[] results = msg.Split(new string[] { "&_&" }, System.StringSplitOptions.None);
+            Speak(results[1], results[2]);//语音播报,不占用界面线程
             this.Invoke((Action)(() => {
                 if (!_v.IsNull(frmNotifyForm))
                 {
@@ -409,7 +417,6 @@ namespace JalnoVan
                 }
                 lock (frmNotifyForm)
                 {
-                    Speak(results[1], results[2]);//语音播报
                     frmNotifyForm.ShowMessage = results[0];
                     frmNotifyForm.ShowWin();
                 }
@@ -482,7 +489,7 @@ namespace JalnoVan
                                 }
                                 str = "通道" + (data.uChannelID + 1).ToString() + "：接收到来电号码 " + calledid;
                                 //把来电号存到一个全局变量
-                                string reg = "^[0-9]\\d*|0$";
+                                string reg = "^([0-9]\\d*|0)$";
                                 Regex regex = new Regex(reg);
                                 if (!regex.IsMatch(calledid))
                                 {
@@ -762,6 +769,8 @@ namespace JalnoVan
         /// </summary>
         private void FrmMain_FormClosing(object sender, FormClosingEventArgs e)
         {
+            //重启程序、关机时放行,用户关闭时才最小化
+            if (e.CloseReason != CloseReason.UserClosing) return;
             //设置该窗体的显示状态是最小化
             WindowState = FormWindowState.Minimized;
             e.Cancel = true;

@@ -17,7 +17,7 @@ namespace JalnoVan
     {
         /// <summary>
         /// Serialises PrintListen so two calls for the same store and address cannot both find no
-        /// entry and each open a connection.
+        /// entry and each open a connection, and guards the loops over cons against its changes.
         /// </summary>
         private static readonly object LockObj = new object();
         private static readonly Printer _printer = new Printer();
@@ -52,8 +52,8 @@ namespace JalnoVan
                 string con = "print_" + rid + "_" + localMac;
                 lock (LockObj)
                 {
-                    // A live connection for this key is left untouched; a dead one falls through
-                    // and is replaced below by overwriting the dictionary entry.
+                    // A live connection for this key is left untouched; a dead one is closed and
+                    // replaced below by overwriting the dictionary entry.
                     if (cons.ContainsKey(con) && cons[con].IsStart)
                     {
                         return "远程主机打印已连接，不需要重连->" + con;
@@ -61,6 +61,8 @@ namespace JalnoVan
                     if (cons.ContainsKey(con) && !cons[con].IsStart)
                     {
                         JLogger.Current.Debug("远程主机打印服务器连接已断开！->" + con);
+                        // Closed before it is replaced, so it cannot reconnect in the background.
+                        cons[con].Conn.CloseConnection();
                     }
 
                     var host = json.Value<string>("h").IfNull();
@@ -84,11 +86,9 @@ namespace JalnoVan
                     }
 
                     // The constructor connects and subscribes immediately, so any connection
-                    // failure is thrown here and reported by the catch below.
-                    var newCon = new RemoteConnection(con, host, name, pwd);
-                    // Subscribe before storing so messages arriving right after connecting are
-                    // still routed to the printer.
-                    newCon.OnReceivAction += OnReceive;
+                    // failure is thrown here and reported by the catch below. The receiver is
+                    // handed in so messages arriving right after connecting reach the printer.
+                    var newCon = new RemoteConnection(con, host, name, pwd, OnReceive);
                     cons[con] = newCon;
                     JLogger.Current.Debug("远程主机打印发起服务器连接！->" + con + ",clientId:" + newCon.ClientId);
                 }
@@ -131,12 +131,13 @@ namespace JalnoVan
                 return;
             }
 
-            foreach (var s in cons.Keys)
-            {
-                var con = cons[s];
-                ShowMessage(string.Format("订阅头:{0},状态:{1},连接次数:{2},主机:{3},ClientId:{4}", s, con.IsStart ? "正常" : "异常",
-                    con.RestCount, con.Host, con.ClientId));
-            }
+            lock (LockObj)
+                foreach (var s in cons.Keys)
+                {
+                    var con = cons[s];
+                    ShowMessage(string.Format("订阅头:{0},状态:{1},连接次数:{2},主机:{3},ClientId:{4}", s, con.IsStart ? "正常" : "异常",
+                        con.RestCount, con.Host, con.ClientId));
+                }
         }
 
         /// <summary>
@@ -152,15 +153,15 @@ namespace JalnoVan
                     return;
                 }
 
-                // Iterates the shared dictionary while PrintListen may replace entries under
-                // LockObj, and this loop does not take that lock.
-                foreach (var s in cons.Keys)
-                {
-                    var con = cons[s];
-                    con.RestConn();
-                    ShowMessage(string.Format("订阅头:{0},状态:{1},连接次数:{2},主机:{3},ClientId:{4}", s, con.IsStart ? "正常" : "异常",
-                        con.RestCount, con.Host, con.ClientId));
-                }
+                // Takes LockObj, so PrintListen cannot replace entries while they are reconnected.
+                lock (LockObj)
+                    foreach (var s in cons.Keys)
+                    {
+                        var con = cons[s];
+                        con.RestConn();
+                        ShowMessage(string.Format("订阅头:{0},状态:{1},连接次数:{2},主机:{3},ClientId:{4}", s, con.IsStart ? "正常" : "异常",
+                            con.RestCount, con.Host, con.ClientId));
+                    }
             }
             catch (Exception e)
             {
@@ -221,12 +222,13 @@ namespace JalnoVan
         private RemoteConnection()
         { }
 
-        public RemoteConnection(string queueName, string hostUrl, string userName, string pwd)
+        public RemoteConnection(string queueName, string hostUrl, string userName, string pwd, ReceivDelegate onReceive)
         {
             this.QueueName = queueName;
             this.Host = hostUrl;
             this.UserName = userName;
             this.PassWord = pwd;
+            this.OnReceivAction = onReceive;
             CreateConn();
         }
 

@@ -42,7 +42,7 @@ namespace Fleck
     }
 
     /// <summary>
-    /// A WebSocket server on a location such as "ws://0.0.0.0:16660" (every address of this machine).
+    /// A WebSocket server on a location such as "ws://127.0.0.1:16660" (this machine only).
     /// </summary>
     public class WebSocketServer : IDisposable
     {

@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Windows.Forms;
 using Client.QPY.Cmd;
 using Xunit;
 
@@ -35,7 +36,27 @@ namespace Tests
                 Assert.Null(host.Send("{\"action\":\"nosuch\"}", 1000));
                 host.Client.Send("{bad");
                 Assert.True(Ui.WaitFor(() => host.Log.Contains("{bad") && host.Log.Contains("Unexpected end while parsing")), host.Log);
+                // Only this machine reaches the service, not other hosts through its LAN address.
+                Assert.ThrowsAny<SocketException>(() => new TcpClient(MacHelper.GetFirstIPAddress(), host.Port).Close());
             }
+        }
+
+        [Fact]
+        public void ClosingMinimisesOnlyWhenTheUserCloses()
+        {
+            Ui.Invoke(() =>
+            {
+                using (JalnoVan.FrmMain form = new JalnoVan.FrmMain())
+                {
+                    MethodInfo closing = typeof(Form).GetMethod("OnFormClosing", BindingFlags.NonPublic | BindingFlags.Instance);
+                    FormClosingEventArgs user = new FormClosingEventArgs(CloseReason.UserClosing, false);
+                    FormClosingEventArgs restart = new FormClosingEventArgs(CloseReason.ApplicationExitCall, false);
+                    closing.Invoke(form, new object[] { user });
+                    closing.Invoke(form, new object[] { restart });
+                    Assert.True(user.Cancel);
+                    Assert.False(restart.Cancel);
+                }
+            });
         }
 
         [Fact]
