@@ -574,9 +574,8 @@ namespace JalnoVan
             }
             using (HttpClient client = new HttpClient())
             {
-                DateTime date = DateTime.Now;
-                long num = date.Ticks;
-                Random random = new Random(((int)((long)num)) | ((int)(num >> 32)));
+                long ticks = DateTime.Now.Ticks;
+                Random random = new Random((int)ticks | (int)(ticks >> 32));
                 int randomNum = random.Next(1000, 10000);
                 var clientResult = client.GetByteArrayAsync(speechDomain + "/Ashx/SpeechHandler.ashx?text=" + HttpUtility.UrlEncode(speechText) + "&rd=" + randomNum).Result;
                 using (MemoryStream stream = new MemoryStream(clientResult))
