@@ -324,11 +324,10 @@ namespace JalnoVan
                     }
                     else if (currentCmd == "STARTCC301")
                     {   //执行盒子监听
-                        ThreadStart st = new ThreadStart(() =>
+                        Thread t = new Thread(() =>
                         {
                             CCHelper.monitorPhoneOpt(false, (int)this.Handle);
                         });
-                        Thread t = new Thread(st);
                         t.Start();
                         t.Join();//关闭完成后再启动
                         CCHelper.monitorPhoneOpt(true, (int)this.Handle);
@@ -795,10 +794,10 @@ namespace JalnoVan
             phoneState = !phoneState;
             CCHelper.monitorPhoneOpt(phoneState, (int)this.Handle);
 
-            MenuItem a = sender as MenuItem;
-            if (a != null)
+            MenuItem item = sender as MenuItem;
+            if (item != null)
             {
-                a.Text = this.phoneState ? "关闭电话盒子" : "启动电话盒子";
+                item.Text = this.phoneState ? "关闭电话盒子" : "启动电话盒子";
             }
         }
 
