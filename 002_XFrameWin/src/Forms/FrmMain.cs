@@ -610,14 +610,14 @@ namespace XFrame.Win.Forms
 
         private void toolStripItem_Click(object sender, EventArgs e)
         {
-            ToolStripItem sender1 = sender as ToolStripItem;
-            if (_v.IsNull(sender1))
+            ToolStripItem item = sender as ToolStripItem;
+            if (_v.IsNull(item))
             {
                 return;
             }
             // Only these four names act. Renaming one in the designer leaves it with no action,
             // and View and the spacer do nothing.
-            switch (sender1.Name)
+            switch (item.Name)
             {
                 case "tsmiSettingFile":
                     this.OpenFolder("config");
@@ -633,11 +633,11 @@ namespace XFrame.Win.Forms
                     // The item text names the action the next click will take.
                     if (this.pnlMainLeft.Visible)
                     {
-                        sender1.Text = "隐藏左侧栏";
+                        item.Text = "隐藏左侧栏";
                     }
                     else
                     {
-                        sender1.Text = "显示左侧栏";
+                        item.Text = "显示左侧栏";
                     }
                     break;
             }
