@@ -160,7 +160,7 @@ namespace XFrame.Win.Controls {
 
                 if (_v.IsNotNull(property)) {
                     object obj = "";
-                    bool b = false;
+                    bool found = false;
                     // A name like "From,To" builds a positional list. With only "From" present,
                     // this gives [From value, null].
                     if (property.Name.IndexOf(",") >= 0) {
@@ -170,7 +170,7 @@ namespace XFrame.Win.Controls {
                             string _name = names[i].Trim();
                             if (_v.IsNotEmpty(_name) && values.ContainsKey(_name)) {
                                 lstObj.Add(values[_name]);
-                                b = true;
+                                found = true;
                             } else {
                                 lstObj.Add(null);
                             }
@@ -180,11 +180,11 @@ namespace XFrame.Win.Controls {
                     } else {
                         if(values.ContainsKey(property.Name)){
                             obj = _c.IfNull(values[property.Name]);
-                            b = true;
+                            found = true;
                         }
                     }
 
-                    if (b) {
+                    if (found) {
                         // Each comma-separated piece is compared with CheckedValue and
                         // UncheckedValue. With "A,B" and CheckedValue "B", the box is checked. If
                         // no piece matches, the box is left unchanged.
