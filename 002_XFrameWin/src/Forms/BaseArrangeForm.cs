@@ -252,7 +252,7 @@ namespace XFrame.Win.Forms{
             return true;
         }
 
-        private void BaseItemForm_Load(object sender, EventArgs e) {
+        private void BaseArrangeForm_Load(object sender, EventArgs e) {
 
         }
 
