@@ -242,13 +242,13 @@ namespace JalnoVan
             // The empty string is the topic argument; the queue name was already given to the
             // consumer.
             Conn.ListenTopic("", OnReceive);
-            ((Conn as Consumer).Connection as Apache.NMS.ActiveMQ.Connection).ExceptionListener += RemotePrinter_ExceptionListener;
+            (Conn as Consumer).Connection.ExceptionListener += Connection_ExceptionListener;
             // Counts every connect including the first, so a value of 1 means no reconnect has
             // happened yet.
             RestCount += 1;
         }
 
-        private void RemotePrinter_ExceptionListener(Exception exception)
+        private void Connection_ExceptionListener(Exception exception)
         {
             // Called from the broker's exception callback; the faulted connection is closed and a
             // new one created with a new handler attached.

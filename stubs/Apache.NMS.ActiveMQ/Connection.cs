@@ -31,6 +31,11 @@ namespace Apache.NMS
         bool IsStarted { get; }
 
         /// <summary>
+        /// Raised once, on the reader thread, when the broker drops the connection.
+        /// </summary>
+        event ExceptionListener ExceptionListener;
+
+        /// <summary>
         /// Connects and logs in; throws when the broker can't be reached or refuses the login.
         /// </summary>
         void Start();
@@ -116,9 +121,6 @@ namespace Apache.NMS.ActiveMQ
         private Stream _input;
         private volatile bool _closed;
 
-        /// <summary>
-        /// Raised once, on the reader thread, when the broker drops the connection.
-        /// </summary>
         public event ExceptionListener ExceptionListener;
 
         internal Connection(Uri brokerUri, string userName, string password)
