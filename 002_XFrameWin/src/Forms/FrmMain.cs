@@ -487,7 +487,7 @@ namespace XFrame.Win.Forms
         /// <param name="form"></param>
         private bool SetMenuSelected(TreeNodeCollection nodes, Form form)
         {
-            bool flag = false;
+            bool selected = false;
             SysMenu menu;
             foreach (TreeNode node in nodes)
             {
@@ -498,11 +498,11 @@ namespace XFrame.Win.Forms
                 if (_v.IsNotNull(form) && _v.IsNotNull(menu) && menu.Class.Equals(form.GetType().FullName) && menu.Name.Equals(form.Text))
                 {
                     node.BackColor = Color.FromArgb(255, 228, 186);
-                    flag = true;
+                    selected = true;
                 }
-                flag = SetMenuSelected(node.Nodes, form) || flag;
+                selected = SetMenuSelected(node.Nodes, form) || selected;
             }
-            return flag;
+            return selected;
         }
 
         /// <param name="folder"></param>
